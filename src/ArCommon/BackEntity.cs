@@ -48,5 +48,35 @@ namespace ArCommon
             set;
         }
     }
+    public class TargetEntity
+    {
+        public String img_path { get; set; }
+        public String name { get; set; }
+        public float x { get; set; }
+        public float y { get; set; }
+    }
+
+    public class BtnEntity
+    {
+    }
+
+    public class ThemeWrapper
+    {
+        public ThemeEntity content
+        {//内容
+            get;
+            set;
+        }
+        public String msg
+        {//反馈信息
+            get;
+            set;
+        }
+        public int code
+        {//反馈编码
+            get;
+            set;
+        }
+    }
 
 }
