@@ -103,7 +103,7 @@ public class LoadingTests
     }
 
     [Fact]
-    public void ServerDownLogsTheErrorAndRestoresTheSavedTargets()
+    public void ServerDownLogsTheErrorRestoresTheSavedTargetsAndCachesNoFailedImage()
     {
         HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + FreePort());
         Scene.Clean(Scene.Theme("t1", 1, "a.png"));
@@ -115,5 +115,8 @@ public class LoadingTests
         Console.SetError(stderr);
         Assert.NotEmpty(errors.ToString());
         Assert.Equal(new[] { "a.png" }, Bound(loading).Select(target => target.Name));
+        loading.gameObject.SendMessage("SearchTarget", JsonMapper.ToJson(new ThemeWrapper { content = Scene.Theme("t2", 1, "c.png") }));
+        Scene.Run();
+        Assert.False(File.Exists(Tools.LocalTarget("http://api.arserver.example/c.png")));
     }
 }

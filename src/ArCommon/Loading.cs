@@ -136,6 +136,7 @@ namespace ArCommon
             if (w.error != null)
             {
                 Debug.LogError(w.error);
+                yield break;
             }
             ThemeListWrapper backEntity = JsonMapper.ToObject<ThemeListWrapper>(w.text);
             if (backEntity.content != null && backEntity.content.Count > 0)
@@ -165,7 +166,8 @@ namespace ArCommon
                     {
                         WWW imgW = new WWW(targetEntity.img_path);
                         yield return imgW;
-                        System.IO.File.WriteAllBytes(filePath, imgW.bytes);
+                        if (imgW.error == null)
+                            System.IO.File.WriteAllBytes(filePath, imgW.bytes);
                     }
                     Vector3 curPos = new Vector3(transform.position.x + count * 5, transform.position.y, transform.position.z);
                     GameObject obj = (GameObject)Instantiate(prefab, curPos, transform.rotation);
