@@ -35,7 +35,7 @@ public class LoadingTests
         ThemeEntity theme = Scene.Theme("new", 3, "a.png", "b.png");
         foreach (TargetEntity target in theme.targets)
             File.WriteAllText(Tools.LocalTarget(target.img_path), "cached");
-        string message = JsonMapper.ToJson(new ThemeWrapper { code = 200, content = theme });
+        string message = JsonMapper.ToJson(new ThemeWrapper { content = theme });
         loading.gameObject.SendMessage("SearchTarget", message);
         Assert.True(loading.tips.gameObject.activeSelf);
         Scene.Run();

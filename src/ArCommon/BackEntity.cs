@@ -67,16 +67,6 @@ namespace ArCommon
             get;
             set;
         }
-        public String msg
-        {//反馈信息
-            get;
-            set;
-        }
-        public int code
-        {//反馈编码
-            get;
-            set;
-        }
     }
 
 }
