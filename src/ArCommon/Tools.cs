@@ -15,7 +15,7 @@ namespace ArCommon
         public static String DIR_CAPTURE = Application.persistentDataPath + Path.DirectorySeparatorChar + "captures";
         public static String FILE_JSON = Application.persistentDataPath + Path.DirectorySeparatorChar + "Json.txt";
 
-        protected internal static Texture2D LoadTextrure(string fileName)
+        protected internal static Texture2D LoadTexture(string fileName)
         {
             Texture2D texture = new Texture2D(0, 0);
             string path = Application.persistentDataPath + Path.DirectorySeparatorChar + fileName;
