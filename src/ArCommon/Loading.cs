@@ -177,8 +177,7 @@ namespace ArCommon
                     tb.Name = targetEntity.name;
                     tb.targetEntity = targetEntity;
                     tb.code = themeEntity.code;
-                    Vector2 vec2 = new Vector2(targetEntity.x, targetEntity.y);
-                    tb.Size = vec2;
+                    tb.Size = new Vector2(targetEntity.x, targetEntity.y);
                     tb.ActiveTargetOnStart = true;
                     tb.Btns = themeEntity.btns;
                     tb.Bind(tracker);

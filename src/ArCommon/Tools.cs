@@ -164,8 +164,7 @@ namespace ArCommon
 
         protected internal static void SaveData(List<ThemeEntity> data)
         {
-            String filePath = FILE_JSON;
-            FileInfo file = new FileInfo(filePath);
+            FileInfo file = new FileInfo(FILE_JSON);
             //创建文件
             StreamWriter sw = file.CreateText();
             String jsonStr = JsonMapper.ToJson(data);
@@ -177,11 +176,10 @@ namespace ArCommon
         }
         protected internal static List<ThemeEntity> LoadData()
         {
-            String filePath = FILE_JSON;
             StreamReader sr = null;
             try
             {
-                sr = File.OpenText(filePath);
+                sr = File.OpenText(FILE_JSON);
             }
             catch (Exception)
             {
